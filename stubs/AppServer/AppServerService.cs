@@ -53,7 +53,7 @@ namespace AppServer
                 using (SqliteCommand command = new SqliteCommand(sql, Db))
                 {
                     int n = 0;
-                    foreach (object value in values ?? new object[0])
+                    foreach (object value in values)
                         command.Parameters.AddWithValue("@p" + ++n, value);
                     List<string> rows = new List<string>();
                     using (SqliteDataReader reader = command.ExecuteReader())

@@ -296,8 +296,12 @@ namespace KGnLogfiBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel. The previous one is not closed here.
+            // Each call replaces the channel. The previous one is aborted once the new one is
+            // open, as after a drop or timeout it may be broken and Close would throw.
+            IKGnLogfiWCF previous = com;
             com = new ServiceWrapper<IKGnLogfiWCF>(valueA, valueB).Channel;
+            if (previous != null)
+                ((IClientChannel)previous).Abort();
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)

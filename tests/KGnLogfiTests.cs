@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using AppServer;
@@ -209,6 +211,9 @@ namespace KGnLogfiBD.Tests
         [Fact]
         public void Dispose_ClosesTheChannel()
         {
+            Client.Set_Appserver("localhost", port.ToString());
+            Assert.Equal(1, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established));
             Login();
             proxy.Dispose();
             Assert.Throws<COMException>(() => Client.GenerarRMT(new object[] { 1 }));

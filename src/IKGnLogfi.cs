@@ -13,7 +13,7 @@ namespace KGnLogfiBD
         /// <summary>
         /// Set_Appserver must be called before any other member, because it creates the channel.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

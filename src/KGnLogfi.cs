@@ -32,8 +32,8 @@ namespace KGnLogfiBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
 
         #region IAppServer Members
@@ -282,7 +282,7 @@ namespace KGnLogfiBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin returns 0 when the connection fails. That does not throw here, and the
             // caller's retry then runs against the new channel.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -292,14 +292,14 @@ namespace KGnLogfiBD
         #endregion
 
         #region Metodos Generales
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call replaces the channel. The previous one is aborted once the new one is
             // open, as after a drop or timeout it may be broken and Close would throw.
             IKGnLogfiWCF previous = com;
-            com = new ServiceWrapper<IKGnLogfiWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKGnLogfiWCF>(host, port).Channel;
             if (previous != null)
                 ((IClientChannel)previous).Abort();
         }

@@ -384,8 +384,7 @@ namespace KGnLogfiBD
         {
             try
             {
-                DateTime vReturn = com.BuscarFechaServidor();
-                return vReturn;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -465,8 +464,7 @@ namespace KGnLogfiBD
             {
                 object[] vDataIN = (object[])pDataIN;
 
-                int vReturn = com.GenerarRMT(vDataIN);
-                return vReturn;
+                return com.GenerarRMT(vDataIN);
             }
             catch (FaultException ex)
             {
